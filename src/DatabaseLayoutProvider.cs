@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
-using Velletec.Library.Commons;
 
 namespace Velletec.Library.Grid
 {

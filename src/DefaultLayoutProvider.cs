@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml;
-using Velletec.Library.Commons;
 using System.Windows.Forms;
 
 namespace Velletec.Library.Grid

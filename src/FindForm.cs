@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Forms;
 using Janus.Windows.GridEX;
-using Velletec.Library.Controls;
 using Velletec.Library.Grid;
 
 namespace Velletec.Library.Grid {

@@ -14,7 +14,6 @@ using Janus.Windows.UI;
 using Janus.Windows.UI.CommandBars;
 using Janus.Windows.UI.Dock;
 using Janus.Data;
-using Velletec.Library.Commons;
 
 namespace Velletec.Library.Grid
 {
@@ -224,7 +223,7 @@ namespace Velletec.Library.Grid
 		// Obs³uga Ctrl+A
 		private void Grid_KeyPress(object sender, KeyPressEventArgs e)
 		{
-			if( ((char)e.KeyChar==(char)1) && (SelectionMode==SelectionMode.MultipleSelection) )
+			if( ((char)e.KeyChar==(char)1) && (SelectionMode==Janus.Windows.GridEX.SelectionMode.MultipleSelection) )
 			{
 				// Ctrl+A
 				SelectedItems.Clear();

@@ -4,7 +4,7 @@ namespace Velletec.Library.Grid
 	/// <summary>
 	/// Stores serialized layouts per data source and user, named by layoutName.
 	/// </summary>
-	internal interface ILayoutProvider
+	public interface ILayoutProvider
 	{
 
 		bool Save(string dataSourceID, string userID, string layoutName, string serializedLayout);

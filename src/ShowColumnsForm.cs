@@ -4,7 +4,6 @@ namespace Velletec.Library.Grid
 	using System.Windows.Forms;
 	using Janus.Windows.GridEX;
 	using Janus.Windows.EditControls;
-	using Velletec.Library.Commons;
 
 	internal class ShowColumnsForm : Form
 	{
