@@ -33,8 +33,12 @@ namespace Velletec.Library.Grid {
             int columnIndex = 0;
             int columnOrderIndex = 0;
 
+            // Every table has a group, so the ticked columns are counted across the groups.
+            int columnsCount = 0;
+            foreach (GridEXTable table in grid.Tables)
+                columnsCount += columnsToSearchIn[table.Caption].Count;
             //Jeśli nie wybrano żadnej kolumny do przeszukania
-            if(columnsToSearchIn.GroupCount <= 0) {
+            if(columnsCount <= 0) {
                 MessageBox.Show("Nie wybrano żadnej kolumny do przeszukania.", "Szukanie", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }

@@ -88,7 +88,6 @@ namespace Janus.Windows.GridEX
 		public GridEX()
 		{
 			SetStyle(ControlStyles.Selectable | ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint, true);
-			BackColor = SystemColors.Window;
 			Tables = new GridEXTableCollection();
 			SelectedItems = new GridEXSelectedItemCollection(this);
 			BuiltInTexts = new Dictionary<GridEXBuiltInText, string>();
@@ -583,7 +582,7 @@ namespace Janus.Windows.GridEX
 		{
 			EnsureRows();
 			Graphics g = e.Graphics;
-			g.Clear(BackColor);
+			g.Clear(SystemColors.Window);
 			g.FillRectangle(SystemBrushes.ControlDark, 0, 0, Width, GroupByBoxHeight);
 			if (RootTable == null || RootTable.Groups.Count == 0)
 				TextRenderer.DrawText(g, BuiltInTexts[GridEXBuiltInText.GroupByBoxInfo], Font, new Point(6, 6), SystemColors.ControlLightLight);
@@ -612,7 +611,7 @@ namespace Janus.Windows.GridEX
 			for (int i = 0; i < columns.Count; i++)
 			{
 				GridEXCell cell = row.Cells[columns[i]];
-				Color back = row.RowType == RowType.FilterRow ? SystemColors.Info : row.Table != RootTable ? Color.AliceBlue : BackColor;
+				Color back = row.RowType == RowType.FilterRow ? SystemColors.Info : row.Table != RootTable ? Color.AliceBlue : SystemColors.Window;
 				if (selected) back = SystemColors.Highlight;
 				if (cell.FormatStyle != null && !cell.FormatStyle.BackColor.IsEmpty) back = cell.FormatStyle.BackColor;
 				Rectangle bounds = new Rectangle(indent + i * ColumnWidth, y, ColumnWidth, RowHeight);
