@@ -22,7 +22,7 @@ namespace Velletec.Library.Grid.Tests
 			{
 				DataTable people = Data.People();
 				grid.SetDataSource("ds", people);
-				Assert.Equal(new[] { "Id", "Nazwisko", "Wiek", "Pensja", "Aktywny" }, grid.RootTable.Columns.Select(c => c.Key));
+				Assert.Equal(new[] { "Id", "Nazwisko", "Wiek", "Pensja", "Urodzony", "Aktywny" }, grid.RootTable.Columns.Select(c => c.Key));
 				Assert.Equal(typeof(int), grid.RootTable.Columns["Wiek"].Type);
 				Assert.Equal(new[] { "Kowalski", "Nowak", "Kowalczyk", "Zając" }, grid.Texts(1));
 				Assert.Equal("Id", grid.PrimaryKeyColumn);
@@ -125,10 +125,10 @@ namespace Velletec.Library.Grid.Tests
 				Assert.False(grid.RootTable.Columns["Id"].Visible);
 				Assert.False(grid.RootTable.Columns["Pensja"].ShowInFieldChooser);
 				Assert.Equal("Id,Pensja", grid.InvisibleColumnsSet);
-				Assert.Equal("Nazwisko,Wiek,Aktywny", grid.VisibleColumnsSet);
-				Assert.Equal(new[] { "Nazwisko", "Wiek", "Aktywny" }, grid.GetRootTableColumns(true, true).Select(c => c.Key));
+				Assert.Equal("Nazwisko,Wiek,Urodzony,Aktywny", grid.VisibleColumnsSet);
+				Assert.Equal(new[] { "Nazwisko", "Wiek", "Urodzony", "Aktywny" }, grid.GetRootTableColumns(true, true).Select(c => c.Key));
 
-				grid.VisibleColumnsSet = "Id,Nazwisko,Wiek,Pensja";
+				grid.VisibleColumnsSet = "Id,Nazwisko,Wiek,Pensja,Urodzony";
 				Assert.True(grid.RootTable.Columns["Id"].Visible);
 				Assert.True(grid.RootTable.Columns["Id"].ShowInFieldChooser);
 				Assert.False(grid.RootTable.Columns["Aktywny"].Visible);

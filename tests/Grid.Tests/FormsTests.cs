@@ -77,7 +77,7 @@ namespace Velletec.Library.Grid.Tests
 				Form find = FindWindow();
 				TreeView tree = Dialogs.Find<TreeView>(find, t => true);
 				Assert.Equal(new[] { "Osoby", "Zamowienia" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
-				Assert.Equal(new[] { "Nazwisko", "Wiek", "Pensja", "Aktywny" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+				Assert.Equal(new[] { "Nazwisko", "Wiek", "Pensja", "Urodzony", "Aktywny" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
 				tree.Nodes[0].Checked = false;
 				Assert.All(tree.Nodes[0].Nodes.Cast<TreeNode>(), n => Assert.False(n.Checked));
 
@@ -110,9 +110,9 @@ namespace Velletec.Library.Grid.Tests
 
 				grid.MenuItem(0, 1, "Pokaż kolumny");
 
-				Assert.Equal(new[] { "Nazwisko", "Wiek", "Pensja", "Aktywny" }, listed);
+				Assert.Equal(new[] { "Nazwisko", "Wiek", "Pensja", "Urodzony", "Aktywny" }, listed);
 				Assert.False(grid.RootTable.Columns["Wiek"].Visible);
-				Assert.Equal(new[] { "Pensja", "Nazwisko", "Aktywny" }, grid.GetRootTableColumns(true, true).Select(c => c.Key));
+				Assert.Equal(new[] { "Pensja", "Nazwisko", "Urodzony", "Aktywny" }, grid.GetRootTableColumns(true, true).Select(c => c.Key));
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -38,8 +39,20 @@ namespace Velletec.Library.Grid.Tests
 
 		public void Mouse(MouseButtons button, int x, int y)
 		{
+			Drag(button, x, y, x, y);
+		}
+
+		public void Drag(MouseButtons button, int x, int y, int toX, int toY)
+		{
 			OnMouseDown(new MouseEventArgs(button, 1, x, y, 0));
-			OnMouseUp(new MouseEventArgs(button, 1, x, y, 0));
+			OnMouseUp(new MouseEventArgs(button, 1, toX, toY, 0));
+		}
+
+		/// <summary>Clicks the filter row's cell of the visible column and types the text there.</summary>
+		public void TypeFilter(int column, string text)
+		{
+			Mouse(MouseButtons.Left, column * ColumnWidth + 10, GroupByBox + RowHeight + 10);
+			Controls.OfType<TextBox>().Single().Text = text;
 		}
 
 		/// <summary>Clicks the cell of the row at a position and the visible column at an index.</summary>
@@ -115,7 +128,7 @@ namespace Velletec.Library.Grid.Tests
 
 	public static class Data
 	{
-		/// <summary>Osoby: Id (Guid key), Nazwisko, Wiek, Pensja, Aktywny.</summary>
+		/// <summary>Osoby: Id (Guid key), Nazwisko, Wiek, Pensja, Urodzony, Aktywny.</summary>
 		public static DataTable People()
 		{
 			DataTable table = new DataTable("Osoby");
@@ -123,12 +136,13 @@ namespace Velletec.Library.Grid.Tests
 			table.Columns.Add("Nazwisko", typeof(string));
 			table.Columns.Add("Wiek", typeof(int));
 			table.Columns.Add("Pensja", typeof(decimal));
+			table.Columns.Add("Urodzony", typeof(DateTime));
 			table.Columns.Add("Aktywny", typeof(bool));
 			table.PrimaryKey = new[] { table.Columns["Id"] };
-			table.Rows.Add(Guid.NewGuid(), "Kowalski", 34, 4200.5m, true);
-			table.Rows.Add(Guid.NewGuid(), "Nowak", 28, 3900m, false);
-			table.Rows.Add(Guid.NewGuid(), "Kowalczyk", 45, 6100m, true);
-			table.Rows.Add(Guid.NewGuid(), "Zając", 34, 3500m, true);
+			table.Rows.Add(Guid.NewGuid(), "Kowalski", 34, 4200.5m, new DateTime(1990, 3, 12, 8, 30, 0), true);
+			table.Rows.Add(Guid.NewGuid(), "Nowak", 28, 3900m, new DateTime(1996, 7, 1), false);
+			table.Rows.Add(Guid.NewGuid(), "Kowalczyk", 45, 6100m, new DateTime(1979, 11, 23), true);
+			table.Rows.Add(Guid.NewGuid(), "Zając", 34, 3500m, new DateTime(1990, 3, 12, 23, 0, 0), true);
 			table.AcceptChanges();
 			return table;
 		}
