@@ -113,6 +113,16 @@ namespace Velletec.Library.Grid.Tests
 			return f => Find<Button>(f, b => b.Text.Replace("&", "") == button).PerformClick();
 		}
 
+		/// <summary>Types the file name into Mono's file dialog and presses its button.</summary>
+		public static Action<Form> ChooseFile(string file, string button)
+		{
+			return f =>
+			{
+				Find<ComboBox>(f, c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+				Press(button)(f);
+			};
+		}
+
 		public static T Find<T>(Control parent, Func<T, bool> match) where T : Control
 		{
 			foreach (Control c in parent.Controls)
