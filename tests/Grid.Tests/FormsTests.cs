@@ -62,14 +62,7 @@ namespace Velletec.Library.Grid.Tests
 		{
 			using (TestGrid grid = new TestGrid())
 			{
-				DataSet data = new DataSet();
-				DataTable people = Data.People();
-				data.Tables.Add(people);
-				DataTable orders = data.Tables.Add("Zamowienia");
-				orders.Columns.Add("OsobaId", typeof(Guid));
-				orders.Columns.Add("Towar", typeof(string));
-				data.Relations.Add(people.Columns["Id"], orders.Columns["OsobaId"]);
-				orders.Rows.Add(people.Rows[1]["Id"], "Kowalskiego zeszyt");
+				DataSet data = Data.PeopleWithOrders("Kowalskiego zeszyt");
 				grid.SetDataSource("ds", data, "Osoby");
 				grid.InvisibleColumnsSet = "Id";
 

@@ -156,5 +156,19 @@ namespace Velletec.Library.Grid.Tests
 			table.AcceptChanges();
 			return table;
 		}
+
+		/// <summary>Osoby and Zamowienia (OsobaId, Towar) related; the orders are Nowak's.</summary>
+		public static DataSet PeopleWithOrders(params string[] orders)
+		{
+			DataSet data = new DataSet();
+			DataTable people = People();
+			data.Tables.Add(people);
+			DataTable table = data.Tables.Add("Zamowienia");
+			table.Columns.Add("OsobaId", typeof(Guid));
+			table.Columns.Add("Towar", typeof(string));
+			data.Relations.Add(people.Columns["Id"], table.Columns["OsobaId"]);
+			foreach (string order in orders) table.Rows.Add(people.Rows[1]["Id"], order);
+			return data;
+		}
 	}
 }
