@@ -29,7 +29,6 @@ namespace Janus.Windows.GridEX
 		internal GridEXSelectedItem(GridEXRow row) { _row = row; }
 
 		public RowType RowType { get { return _row.RowType; } }
-		public int Position { get { return _row.Position; } }
 		public GridEXRow GetRow() { return _row; }
 	}
 
