@@ -498,6 +498,12 @@ namespace Janus.Windows.GridEX
 		private int HeaderTop { get { return GroupByBoxHeight; } }
 		private int RowsTop { get { return HeaderTop + RowHeight + (FilterRow != null ? RowHeight : 0); } }
 		private int BaseIndent { get { return RootTable == null ? 0 : RootTable.Groups.Count * Indent; } }
+
+		/// <summary>Where a row's cells start: root records after the group indent, child records further in.</summary>
+		private int CellsIndent(GridEXTable table, int level)
+		{
+			return table == RootTable ? BaseIndent : BaseIndent + level * Indent;
+		}
 		private int VisibleRowCount() { return Math.Max(1, (Height - RowsTop) / RowHeight); }
 
 		/// <summary>The area under the mouse.</summary>
@@ -519,7 +525,7 @@ namespace Janus.Windows.GridEX
 
 		private GridEXColumn ColumnAt(GridEXTable table, int x, int level)
 		{
-			int indent = table == RootTable ? BaseIndent : BaseIndent + level * Indent;
+			int indent = CellsIndent(table, level);
 			List<GridEXColumn> columns = table.VisibleColumns();
 			int i = x < indent ? -1 : (x - indent) / ColumnWidth;
 			return i >= 0 && i < columns.Count ? columns[i] : null;
@@ -605,7 +611,7 @@ namespace Janus.Windows.GridEX
 				return;
 			}
 			bool selected = SelectedItems.Rows.Contains(row);
-			int indent = row.Table == RootTable ? BaseIndent : BaseIndent + row.Level * Indent;
+			int indent = CellsIndent(row.Table, row.Level);
 			List<GridEXColumn> columns = row.Table.VisibleColumns();
 			for (int i = 0; i < columns.Count; i++)
 			{
@@ -655,8 +661,9 @@ namespace Janus.Windows.GridEX
 			Rectangle m = e.MarginBounds;
 			List<GridEXColumn> columns = GridEX.RootTable.VisibleColumns();
 			int width = columns.Count == 0 ? 1 : m.Width / columns.Count, height = GridEX.Font.Height + 6, y = m.Top;
-			for (int i = 0; i < columns.Count; i++)
-				e.Graphics.DrawString(columns[i].Caption, new Font(GridEX.Font, FontStyle.Bold), Brushes.Black, new RectangleF(m.Left + i * width, y, width, height));
+			using (Font bold = new Font(GridEX.Font, FontStyle.Bold))
+				for (int i = 0; i < columns.Count; i++)
+					e.Graphics.DrawString(columns[i].Caption, bold, Brushes.Black, new RectangleF(m.Left + i * width, y, width, height));
 			for (y += height; _nextRow < GridEX.RowCount && y + height <= m.Bottom; _nextRow++, y += height)
 			{
 				GridEXRow row = GridEX.GetRow(_nextRow);
