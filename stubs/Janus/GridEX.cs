@@ -658,12 +658,14 @@ namespace Janus.Windows.GridEX
 		protected override void OnPrintPage(System.Drawing.Printing.PrintPageEventArgs e)
 		{
 			base.OnPrintPage(e);
-			Rectangle m = e.MarginBounds;
+			// Mono's printer graphics place text in points whatever the page unit: the page is laid out in points.
+			e.Graphics.PageUnit = GraphicsUnit.Point;
+			RectangleF m = new RectangleF(e.MarginBounds.X * 0.72f, e.MarginBounds.Y * 0.72f, e.MarginBounds.Width * 0.72f, e.MarginBounds.Height * 0.72f);
 			List<GridEXColumn> columns = GridEX.RootTable.VisibleColumns();
-			int width = columns.Count == 0 ? 1 : m.Width / columns.Count, height = GridEX.Font.Height + 6, y = m.Top;
+			float width = columns.Count == 0 ? 1 : m.Width / columns.Count, height = (GridEX.Font.Height + 6) * 0.72f, y = m.Top;
 			using (Font bold = new Font(GridEX.Font, FontStyle.Bold))
 				for (int i = 0; i < columns.Count; i++)
-					e.Graphics.DrawString(columns[i].Caption, bold, Brushes.Black, new RectangleF(m.Left + i * width, y, width, height));
+					e.Graphics.DrawString(Fit(e.Graphics, columns[i].Caption, bold, width), bold, Brushes.Black, m.Left + i * width, y);
 			for (y += height; _nextRow < GridEX.RowCount && y + height <= m.Bottom; _nextRow++, y += height)
 			{
 				GridEXRow row = GridEX.GetRow(_nextRow);
@@ -671,11 +673,18 @@ namespace Janus.Windows.GridEX
 					e.Graphics.DrawString(row.Group.GroupPrefix + " " + row.GroupValue, GridEX.Font, Brushes.Black, m.Left, y);
 				else if (row.Table == GridEX.RootTable)
 					for (int i = 0; i < columns.Count; i++)
-						e.Graphics.DrawString(row.Cells[columns[i]].Text, GridEX.Font, Brushes.Black, new RectangleF(m.Left + i * width, y, width, height));
+						e.Graphics.DrawString(Fit(e.Graphics, row.Cells[columns[i]].Text, GridEX.Font, width), GridEX.Font, Brushes.Black, m.Left + i * width, y);
 				else
 					y -= height;
 			}
 			e.HasMorePages = _nextRow < GridEX.RowCount;
+		}
+
+		// Mono's printer graphics draw no text laid out in a rectangle: each text is drawn at a point, shortened to fit its column with a small gap.
+		private static string Fit(Graphics g, string text, Font font, float width)
+		{
+			while (text.Length > 0 && g.MeasureString(text, font).Width > width - 4) text = text.Substring(0, text.Length - 1);
+			return text;
 		}
 	}
 }
