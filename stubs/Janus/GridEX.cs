@@ -504,6 +504,7 @@ namespace Janus.Windows.GridEX
 		{
 			return table == RootTable ? BaseIndent : BaseIndent + level * Indent;
 		}
+
 		private int VisibleRowCount() { return Math.Max(1, (Height - RowsTop) / RowHeight); }
 
 		/// <summary>The area under the mouse.</summary>
@@ -642,11 +643,10 @@ namespace Janus.Windows.GridEX
 
 		public GridEX GridEX { get; set; }
 
-		/// <summary>Readies the pages; throws InvalidPrinterException when the printer settings are not valid.</summary>
+		/// <summary>Throws InvalidPrinterException when the printer settings are not valid; the pages start at OnBeginPrint.</summary>
 		public void PrepareDocument()
 		{
 			if (!PrinterSettings.IsValid) throw new System.Drawing.Printing.InvalidPrinterException(PrinterSettings);
-			_nextRow = 0;
 		}
 
 		protected override void OnBeginPrint(System.Drawing.Printing.PrintEventArgs e)
