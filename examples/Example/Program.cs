@@ -62,6 +62,7 @@ namespace Example
 			Grid grid = new Grid();
 			grid.Dock = DockStyle.Fill;
 			grid.SetDataSource("Osoby", CreateData(), "Osoby");
+			grid.SelectionMode = Janus.Windows.GridEX.SelectionMode.MultipleSelection;
 			grid.AddRecordContextMenuEnable = true;
 			grid.EditRecordContextMenuEnable = true;
 			grid.DeleteRecordContextMenuEnable = true;

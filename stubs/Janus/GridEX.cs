@@ -39,8 +39,8 @@ namespace Janus.Windows.GridEX
 
 		internal GridEXSelectedItemCollection(GridEX grid) { _grid = grid; }
 
-		public int Count { get { return Rows.Count; } }
-		public GridEXSelectedItem this[int index] { get { return new GridEXSelectedItem(Rows[index]); } }
+		public int Count { get { _grid.EnsureRows(); return Rows.Count; } }
+		public GridEXSelectedItem this[int index] { get { _grid.EnsureRows(); return new GridEXSelectedItem(Rows[index]); } }
 
 		public void Add(int position)
 		{
@@ -166,7 +166,7 @@ namespace Janus.Windows.GridEX
 			Invalidate();
 		}
 
-		private void EnsureRows()
+		internal void EnsureRows()
 		{
 			if (!_dirty) return;
 			_dirty = false;
