@@ -290,7 +290,9 @@ namespace Velletec.Library.Grid
 			selectedNode = senderTV.SelectedNode;
 
 			// The node must leave the collection before it is reinserted. Index is read after
-			// removal: in A B C D, dragging B onto D gives A C D B.
+			// removal: in A B C D, dragging B onto D gives A C D B. A node dropped on itself stays.
+			if(draggedNode == selectedNode)
+				return;
 			draggedNode.Remove();
 			senderTV.Nodes.Insert(selectedNode.Index + 1, draggedNode);
 		}

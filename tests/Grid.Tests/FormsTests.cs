@@ -81,6 +81,13 @@ namespace Velletec.Library.Grid.Tests
 			}
 		}
 
+		private static void Drop(TreeView tree, TreeNode dragged, TreeNode target)
+		{
+			tree.SelectedNode = target;
+			DragEventArgs drop = new DragEventArgs(new DataObject(dragged), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move);
+			typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { drop });
+		}
+
 		[Fact]
 		public void ShowColumnsOkHidesUntickedColumnsAndSetsTheDraggedOrder()
 		{
@@ -94,10 +101,9 @@ namespace Velletec.Library.Grid.Tests
 					TreeView tree = Dialogs.Find<TreeView>(form, t => true);
 					listed = tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
 					tree.Nodes[1].Checked = false;
-					// Nazwisko dragged and dropped on Pensja.
-					tree.SelectedNode = tree.Nodes[2];
-					DragEventArgs drop = new DragEventArgs(new DataObject(tree.Nodes[0]), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move);
-					typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { drop });
+					// Nazwisko dragged and dropped on Pensja; Urodzony dropped back on itself stays.
+					Drop(tree, tree.Nodes[0], tree.Nodes[2]);
+					Drop(tree, tree.Nodes[3], tree.Nodes[3]);
 					((Button)form.AcceptButton).PerformClick();
 				});
 
