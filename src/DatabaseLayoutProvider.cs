@@ -151,8 +151,15 @@ namespace Velletec.Library.Grid
       AddParameter("@dataSourceID", dataSourceID);
       AddParameter("@userID", userID);
       AddParameter("@layoutName", layoutName);
-      int rows = _command.ExecuteNonQuery();
-      _connection.Close();
+      int rows = 0;
+      try
+      {
+        rows = _command.ExecuteNonQuery();
+      }
+      finally
+      {
+        _connection.Close();
+      }
       if (rows > 0) return true;
       else return false;
     }
@@ -174,8 +181,14 @@ namespace Velletec.Library.Grid
       AddParameter("@dataSourceID", dataSourceID);
       AddParameter("@userID", userID);
       AddParameter("@layoutName", layoutName);
-      result = _command.ExecuteScalar();
-      _connection.Close();
+      try
+      {
+        result = _command.ExecuteScalar();
+      }
+      finally
+      {
+        _connection.Close();
+      }
       // Returns null when no row matches. A database NULL comes back as DBNull and yields an empty
       // string instead.
       if (result != null) return result.ToString();
@@ -225,9 +238,14 @@ namespace Velletec.Library.Grid
       if (_connection.State != ConnectionState.Open) _connection.Open();
       // Throws if the row disappeared after Load found it, because ExecuteScalar then returns
       // null.
-      string result = _command.ExecuteScalar().ToString();
-      _connection.Close();
-      return result;
+      try
+      {
+        return _command.ExecuteScalar().ToString();
+      }
+      finally
+      {
+        _connection.Close();
+      }
     }
   }
 }
