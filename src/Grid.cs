@@ -781,28 +781,32 @@ namespace Velletec.Library.Grid
 				}
 				
 				_fireSelectionChangedEvent=false;
-
-				for(int i=0;i<value.Length;i++)
-					// Przegl¹danie tabel
-					for(int j=0; j<Tables.Count; j++)
-					{
-						if(!_primaryKeyColumn.ContainsKey(Tables[j].Key))
-							throw new InvalidOperationException("Dla tabeli "+Tables[j].Key+" nie określono klucza głównego.");
-						if( Find(Tables[j].Columns[(string)(_primaryKeyColumn[Tables[j].Key])],ConditionOperator.Equal,value[i],-1,1) )
+				try
+				{
+					for(int i=0;i<value.Length;i++)
+						// Przegl¹danie tabel
+						for(int j=0; j<Tables.Count; j++)
 						{
-							list.Add(Row);
-							break;
+							if(!_primaryKeyColumn.ContainsKey(Tables[j].Key))
+								throw new InvalidOperationException("Dla tabeli "+Tables[j].Key+" nie określono klucza głównego.");
+							if( Find(Tables[j].Columns[(string)(_primaryKeyColumn[Tables[j].Key])],ConditionOperator.Equal,value[i],-1,1) )
+							{
+								list.Add(Row);
+								break;
+							}
 						}
-					}
 
-				// Œwiadomie nie pozwalamy na zaznaczenie kilku wierszy spoza danej tabeli.
-				// Ma to sens logiczny, w przypadku tego typu danych zazwyczaj mog¹ otoczyc
-				// one kilka innych typów i ma to sens dla u¿ytkownika.
-				SelectedItems.Clear();
-				for(int i=0; i<list.Count; i++)
-					SelectedItems.Add((int)(list[i]));
-
-				_fireSelectionChangedEvent=true;
+					// Œwiadomie nie pozwalamy na zaznaczenie kilku wierszy spoza danej tabeli.
+					// Ma to sens logiczny, w przypadku tego typu danych zazwyczaj mog¹ otoczyc
+					// one kilka innych typów i ma to sens dla u¿ytkownika.
+					SelectedItems.Clear();
+					for(int i=0; i<list.Count; i++)
+						SelectedItems.Add((int)(list[i]));
+				}
+				finally
+				{
+					_fireSelectionChangedEvent=true;
+				}
 			}
 		}
 
@@ -936,7 +940,7 @@ namespace Velletec.Library.Grid
 				SelectedRowDataTableChanged(this,e);
 				// Wymuszam natychmiastow¹ aktualizacjê danych
 				for(int i=0; i<this.DataBindings.Count; i++)
-					if(DataBindings[i].PropertyName=="SelectedRowDataTableName")
+					if(DataBindings[i].PropertyName=="SelectedRowDataTable")
 						DataBindings[i].BindingManagerBase.EndCurrentEdit();
 			}
 		}
@@ -1000,7 +1004,7 @@ namespace Velletec.Library.Grid
 		/// <returns>Kolumny tabeli g³ównej.</returns>
 		public GridEXColumn[] GetRootTableColumns(bool onlyVisible, bool sortedByPosition)
 		{
-			return GetTableColumns(RootTable.Caption, onlyVisible, sortedByPosition);
+			return GetTableColumns(RootTable.Key, onlyVisible, sortedByPosition);
 		}
 
 		/// <summary>
@@ -1107,7 +1111,7 @@ namespace Velletec.Library.Grid
 
 			if(args.Cancel==false)
 			{
-				for(int i=0; i<SelectedItems.Count; i++)
+				for(int i=SelectedItems.Count-1; i>=0; i--)
 				{
 					if(SelectedItems[i].RowType==RowType.Record)
 					{
@@ -1203,10 +1207,10 @@ namespace Velletec.Library.Grid
 			}
 			set
 			{
+				InvisibleColumns.Clear();
 				if(value.Length==0)
 					return;
 				string[] split = value.Split(',');
-				InvisibleColumns.Clear();
 				for(int i=0; i<split.Length; i++)
 					InvisibleColumns.Add(RootTable.Columns[split[i]]);
 			}
@@ -1353,10 +1357,11 @@ namespace Velletec.Library.Grid
 		public bool SaveLayout(string settingsName, string userID)
 		{
 			if(!SaveResourcesInLayout)
+			{
 				ClearGridResources();
-
-			for(int i=0; i<base.Tables.Count; i++)
-				base.Tables[i].FormatConditions.Clear();
+				for(int i=0; i<base.Tables.Count; i++)
+					base.Tables[i].FormatConditions.Clear();
+			}
 
 			string settings= this.GetLayout().GetXmlString();
 
@@ -1902,7 +1907,7 @@ namespace Velletec.Library.Grid
 
 			dlg.DefaultExt=".csv";
 			dlg.Filter="Plik exportu (*.csv)|*.csv|Wszystkie pliki (*.*)|*.*" ;
-			dlg.InitialDirectory=Application.ExecutablePath ;
+			dlg.InitialDirectory=Application.StartupPath ;
 			dlg.Title="Export do excela";
 
 			this._menu.Close();

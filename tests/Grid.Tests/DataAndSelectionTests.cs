@@ -104,6 +104,12 @@ namespace Velletec.Library.Grid.Tests
 				grid.ClickCell(0, 1);
 				Assert.Throws<InvalidOperationException>(() => grid.SelectedRowsPrimaryKeys);
 				Assert.Throws<InvalidOperationException>(() => grid.SelectedRowsPrimaryKeys = new[] { Guid.NewGuid() });
+
+				// The failed set leaves the selection events on.
+				bool raised = false;
+				grid.SelectedDataRowChanged += delegate { raised = true; };
+				grid.ClickCell(1, 1);
+				Assert.True(raised);
 			}
 		}
 
@@ -113,6 +119,7 @@ namespace Velletec.Library.Grid.Tests
 			using (TestGrid grid = new TestGrid())
 			{
 				grid.SetDataSource("ds", Data.People());
+				grid.RootTable.Caption = "Ludzie";
 				grid.InvisibleColumnsSet = "Id,Pensja";
 				Assert.False(grid.RootTable.Columns["Id"].Visible);
 				Assert.False(grid.RootTable.Columns["Pensja"].ShowInFieldChooser);

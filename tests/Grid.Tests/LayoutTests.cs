@@ -17,7 +17,9 @@ namespace Velletec.Library.Grid.Tests
 				grid.RootTable.Columns["Wiek"].Visible = false;
 				grid.RootTable.Columns["Pensja"].Position = -1;
 				grid.RootTable.Groups.Add(new Janus.Windows.GridEX.GridEXGroup(grid.RootTable.Columns["Aktywny"]));
+				grid.RootTable.FormatConditions.Add(new object());
 				Assert.True(grid.SaveLayout("moj", "u1"));
+				Assert.Single(grid.RootTable.FormatConditions);
 				Assert.Throws<InvalidOperationException>(() => grid.SaveLayout());
 
 				grid.RootTable.Columns["Wiek"].Visible = true;
